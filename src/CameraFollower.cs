@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CameraFollower : MonoBehaviour {
+    public Driver player = null;
+    
+    void Start() {
+    }
+
+    void Update() {
+    }
+}
