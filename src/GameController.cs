@@ -260,7 +260,7 @@ public class GameController : MonoBehaviour
         float cos = Mathf.Cos(angle * Mathf.Deg2Rad);
 
         Vector3 spawnDirection = new Vector3(player.transform.up.x*cos + player.transform.up.y*sin,
-                                             player.transform.up.x*sin + player.transform.up.y*cos, 0);
+                                             -player.transform.up.x*sin + player.transform.up.y*cos, 0);
 
         Vector3 spawnOrigin = player.transform.position
                             + spawnDirection * (minSpawnDistance + (1 + UnityEngine.Random.value) * spawnRange);

@@ -24,7 +24,7 @@ public class ScoreRes
 
 public class ScoreController : MonoBehaviour
 {
-    private string apiBase = "https://scores.example/api/v1";
+    public string apiBase = "https://scores.example/api/v1";
     private string apiToken = "YOUR_API_TOKEN";
     private int currentScore = 0;
     public HudController hud;
