@@ -27,6 +27,12 @@ public class GameTests {
         return UnityEngine.Object.Instantiate(prefab, new Vector3(x, y, 0), Quaternion.Euler(0, 0, 0));
     }
 
+    static void EndAfterAKill() {
+        Place(Game.enemies[0], 0, 1);
+        Engine.Run(Engine.Frame);
+        Game.GameOver();
+    }
+
     static void Until(Func<bool> done) {
         for (int i = 0; i < 300 && !done(); i++) {
             Engine.Run(Engine.Frame);
@@ -197,9 +203,7 @@ public class GameTests {
     public void GameOverSubmitsTheScoreAndShowsTheBoard() {
         string api = Server();
         Start(api);
-        Place(Game.enemies[0], 0, 1);
-        Engine.Run(Engine.Frame);
-        Game.GameOver();
+        EndAfterAKill();
         Assert.True(Hud.scoreSubmission.activeSelf);
         Hud.nameText.text = "ann";
         Hud.SubmitScore();
@@ -216,9 +220,7 @@ public class GameTests {
         Assert.DoesNotContain(Rows(), row => row.EndsWith("*"));
 
         Start(api);
-        Place(Game.enemies[0], 0, 1);
-        Engine.Run(Engine.Frame);
-        Game.GameOver();
+        EndAfterAKill();
         Hud.SubmitScore();
         Until(() => !Hud.scoreBoardLoadingIcon.activeSelf);
         Assert.DoesNotContain(Rows(), row => row.EndsWith("*"));
@@ -227,9 +229,7 @@ public class GameTests {
     [Fact]
     public void ServerErrorsShowInTheErrorDialog() {
         Start();
-        Place(Game.enemies[0], 0, 1);
-        Engine.Run(Engine.Frame);
-        Game.GameOver();
+        EndAfterAKill();
         Hud.nameText.text = "ann";
         Hud.SubmitScore();
         Until(() => !Hud.scoreBoardLoadingIcon.activeSelf);
@@ -248,9 +248,7 @@ public class GameTests {
     [Fact]
     public void NewGameBuildsTheSceneAgain() {
         Start();
-        Place(Game.enemies[0], 0, 1);
-        Engine.Run(Engine.Frame);
-        Game.GameOver();
+        EndAfterAKill();
         GameController old = Game;
         Hud.NewGame();
         Engine.Run(2 * Engine.Frame);
