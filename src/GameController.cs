@@ -277,7 +277,7 @@ public class GameController : MonoBehaviour
             spawnOrigin.y -= worldHeight;
         }
 
-        if (Physics2D.OverlapCircle(spawnOrigin, spawnRadius, new ContactFilter2D(), new Collider2D[0]) == 0) {
+        if (Physics2D.OverlapCircle(spawnOrigin, spawnRadius, new ContactFilter2D(), new Collider2D[1]) == 0) {
             SpawnObject(obstacles[UnityEngine.Random.Range(0, obstacles.Count)], spawnOrigin);
 
             for (int i = 0; i < UnityEngine.Random.Range(minAliens, maxAliens); i++) {

@@ -114,6 +114,12 @@ public class HudController : MonoBehaviour
     public void ShowScoreboard(ScoreRes[] scores, ScoreRes markedScore) {
         scoreBoardLoadingIcon.SetActive(false);
         scoreBoardEntry.SetActive(false);
+        foreach (Transform oldEntry in scoreBoardScrollView.content) {
+            if (oldEntry.gameObject != scoreBoardEntry) {
+                oldEntry.gameObject.SetActive(false);
+                Destroy(oldEntry.gameObject);
+            }
+        }
         int count = 1;
         GameObject markedEntry = null;
         Array.ForEach(scores, (score) => {

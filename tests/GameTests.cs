@@ -143,6 +143,11 @@ public class GameTests {
             Assert.InRange(aliens.Length, Game.minAliens, Game.maxAliens);
             Assert.All(aliens, alien => Assert.True((alien.transform.position - group).magnitude <= Game.spawnRadius));
         }
+        Start();
+        var taken = Enumerable.Range(0, 9).Select(i => (20 * i - 90) * Mathf.Deg2Rad).Select(a => Place(Game.obstacles[0], 27.5f * Mathf.Sin(a), 27.5f * Mathf.Cos(a))).ToList();
+        Engine.Run(Game.spawnFrequency - Game.startTimeAdjustment + 0.1f);
+        Vector3 free = GameObject.FindGameObjectsWithTag("Obstacle").Except(taken).Single().transform.position;
+        Assert.All(taken, o => Assert.True((o.transform.position - free).magnitude >= Game.spawnRadius + o.GetComponent<Collider2D>().radius));
         GameObject stray = Place(Game.enemies[0], Game.worldWidth, 0);
         Engine.Run(Engine.Frame);
         Assert.DoesNotContain(stray, GameObject.FindGameObjectsWithTag("Prey"));
@@ -211,12 +216,18 @@ public class GameTests {
         Until(() => !Hud.scoreBoardLoadingIcon.activeSelf);
         Assert.Equal(Enumerable.Range(1, 8).Reverse().Select(i => $"p{i} {20 * i}").Append("ann 10 *"), Rows());
         Assert.Equal(9 * 30 - 200, Hud.scoreBoardScrollView.content.anchoredPosition.y);
+        Hud.ShowSubmissionDialog();
+        Hud.nameText.text = "bo";
+        Hud.SubmitScore();
+        Until(() => !Hud.scoreBoardLoadingIcon.activeSelf);
+        Assert.Equal(Enumerable.Range(1, 8).Reverse().Select(i => $"p{i} {20 * i}").Append("ann 10").Append("bo 10 *"), Rows());
+        Assert.Equal(10 * 30 - 200, Hud.scoreBoardScrollView.content.anchoredPosition.y);
 
         Start(api);
         Game.GameOver();
         Assert.False(Hud.scoreSubmission.activeSelf);
         Until(() => !Hud.scoreBoardLoadingIcon.activeSelf);
-        Assert.Equal(9, Rows().Length);
+        Assert.Equal(10, Rows().Length);
         Assert.DoesNotContain(Rows(), row => row.EndsWith("*"));
 
         Start(api);
