@@ -67,22 +67,22 @@ public class GameController : MonoBehaviour
         maxX = worldWidth/2f;
         maxY = worldHeight/2f;
 
-        AudioSource AudioSource1 = this.gameObject.AddComponent<AudioSource>();
-        AudioSource AudioSource2 = this.gameObject.AddComponent<AudioSource>();
-        AudioSource1.clip = introAudio;
-        AudioSource2.clip = gameplayMusicLoop;
+        AudioSource introSource = this.gameObject.AddComponent<AudioSource>();
+        AudioSource musicSource = this.gameObject.AddComponent<AudioSource>();
+        introSource.clip = introAudio;
+        musicSource.clip = gameplayMusicLoop;
 
-        double firstClipLength = ((double)AudioSource1.clip.samples / AudioSource1.clip.frequency);
+        double firstClipLength = ((double)introSource.clip.samples / introSource.clip.frequency);
         double startTime = AudioSettings.dspTime + 0.2;
 
-        AudioSource1.loop = false;
-        AudioSource1.clip = introAudio;
-        AudioSource1.volume = musicVolume;
-        AudioSource1.PlayScheduled(startTime);
+        introSource.loop = false;
+        introSource.clip = introAudio;
+        introSource.volume = musicVolume;
+        introSource.PlayScheduled(startTime);
 
-        AudioSource2.loop = true;
-        AudioSource2.volume = musicVolume;
-        AudioSource2.PlayScheduled(startTime + firstClipLength);
+        musicSource.loop = true;
+        musicSource.volume = musicVolume;
+        musicSource.PlayScheduled(startTime + firstClipLength);
 
         cam.transform.position = new Vector3(0, 0, -camDistance);
         PauseGame();
